@@ -1,0 +1,75 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+using System.Text;
+
+public class LogSQL : MonoBehaviour {
+    public static Transform TrLogSQL;
+
+    void Awake () {
+        if (TrLogSQL != null) {
+			
+            Destroy(gameObject);
+		} else {
+            DontDestroyOnLoad(this);
+            TrLogSQL = transform;
+            StartCoroutine (Save (string.Empty, 1));
+            Application.logMessageReceived += CaptureLog;
+        }
+    }
+    void CaptureLog (string condition, string stacktrace, LogType type) {
+        string log = string.Empty;
+        if (type == LogType.Assert) {
+            log = "Assert - ";
+        } else if (type == LogType.Error) {
+            log = "Error - ";
+        } else if (type == LogType.Exception) {
+            log = "Exception - ";
+        } else if (type == LogType.Log) {
+            log = "Log - ";
+        } else if (type == LogType.Warning) {
+            log = "Warning - ";
+        }
+        log += " | output: " + condition;
+        log += " | stack: " + stacktrace + StackTraceUtility.ExtractStackTrace ();
+        StartCoroutine (Save (log, 0));
+    }
+    public static IEnumerator Save (string TextLog, int is_log) {
+    
+		string url = "http://203.0.113.7/GAMEs_Server_LOG/WebForm1.aspx\\Log";
+        string jsonString =
+        "{ " +
+        "ProductName: \"" + Application.productName + "\", " +
+        "PS_bundleId: \"" + Application.identifier + "\", " +
+        "PS_bundleVer: \"" + Application.version + "\", " +
+        "AndroidVer: \"" +
+        "deviceModel: " + SystemInfo.deviceModel + " | " +
+        "deviceName: " + SystemInfo.deviceName + " | " +
+        "deviceType: " + SystemInfo.deviceType + " | " +
+        "deviceUniqueIdentifier: " + SystemInfo.deviceUniqueIdentifier + " | " +
+        "operatingSystem: " + SystemInfo.operatingSystem + " | " +
+        "systemMemorySize: " + SystemInfo.systemMemorySize + " | " +
+
+        "processorCount: " + SystemInfo.processorCount + " | " +
+        "processorType: " + SystemInfo.processorType + " | " +
+        "currentResolution.width: " + Screen.currentResolution.width + " | " +
+        "currentResolution.height: " + Screen.currentResolution.height + " | " +
+        "dpi: " + Screen.dpi + " | " +
+        "fullScreen: " + Screen.fullScreen + " | " +
+        "graphicsDeviceName: " + SystemInfo.graphicsDeviceName + " | " +
+        "graphicsDeviceVendor: " + SystemInfo.graphicsDeviceVendor + " | " +
+        "graphicsMemorySize: " + SystemInfo.graphicsMemorySize + " | " +
+        "graphicsPixelFillrate: " + SystemInfo.graphicsPixelFillrate + " | " +
+        "maxTextureSize: " + SystemInfo.maxTextureSize +
+        "\"" + ", " +
+        "TextLog: \"" + TextLog + "\", " +
+        "IsConn: \"" + is_log + "\"}";
+
+        Dictionary<string, string> dt = new Dictionary<string, string>();
+        dt.Add("Content-Type", "application/json");
+      
+        WWW www = new WWW (url, Encoding.UTF8.GetBytes (jsonString.ToCharArray ()), dt);
+        yield return www;
+
+    }
+}
