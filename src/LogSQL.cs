@@ -5,6 +5,10 @@ using System.Text;
 
 public class LogSQL : MonoBehaviour {
     public static Transform TrLogSQL;
+    /// <summary>
+    /// Address of the game's log server, which Logo also asks for the connection check.
+    /// </summary>
+    public static string Url = "http://203.0.113.7/GAMEs_Server_LOG/WebForm1.aspx\\Log";
 
     void Awake () {
         if (TrLogSQL != null) {
@@ -36,7 +40,7 @@ public class LogSQL : MonoBehaviour {
     }
     public static IEnumerator Save (string TextLog, int is_log) {
     
-		string url = "http://203.0.113.7/GAMEs_Server_LOG/WebForm1.aspx\\Log";
+		string url = Url;
         string jsonString =
         "{ " +
         "ProductName: \"" + Application.productName + "\", " +

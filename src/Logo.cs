@@ -34,6 +34,12 @@ public class Logo : MonoBehaviour {
 
     IEnumerator CheckConnectionToMasterServer () {
         yield return new WaitForSeconds (1.0f);
+        WWW www = new WWW (LogSQL.Url);
+        yield return www;
+        if (!string.IsNullOrEmpty (www.error)) {
+            NoInternetConnectionMessage ();
+            yield break;
+        }
         settings.SetConnection (true);
         InternetConnectionMessage ();
         yield break;

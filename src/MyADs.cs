@@ -146,6 +146,7 @@ public class MyADs : MonoBehaviour {
     {
         try
         {
+            b_banner = true;
         }
 		catch(Exception e)
 		{
@@ -157,6 +158,7 @@ public class MyADs : MonoBehaviour {
     {
         try
         {
+            b_banner = false;
         }
 		catch(Exception e)
 		{
@@ -260,10 +262,12 @@ public class MyADs : MonoBehaviour {
 
     public float GetSizeH()
     {
-        // This stays 0, so callers always get a height of zero.
+        // The banner's height while it is shown, else 0.
         float h = 0;
         try
         {
+            if (b_banner)
+                h = Settings.Instance().GetSizeH();
         }
         catch(Exception e)
         {

@@ -65,6 +65,22 @@ public class Puzzle_Field : MonoBehaviour
     private Vector2 Max_pos = Vector2.zero;
     private bool IsPause;
     private Settings settings;
+    private static Puzzle_Field puzzle_Field;
+
+    public static Puzzle_Field Instance()
+    {
+        if (!puzzle_Field)
+        {
+            puzzle_Field = FindObjectOfType(typeof(Puzzle_Field)) as Puzzle_Field;
+
+            if (!puzzle_Field)
+            {
+                Debug.LogError("Ошибка класс скрипта Puzzle_Field не найден в сцене " + Application.loadedLevelName + "!");
+            }
+        }
+
+        return puzzle_Field;
+    }
 
     /// <summary>
     /// The field must exist before LoadGAME overwrites it, and the immediate save stores the new or
@@ -73,6 +89,8 @@ public class Puzzle_Field : MonoBehaviour
     void Start()
     {
         settings = Settings.Instance();
+        Sp = settings.SpriteLevels[settings.GetLevel()];
+        SizeField = settings.SizeFieldComplexity[(int)settings.GetComplexity()];
         CreateField();
         if (settings.GetLoading())
         {
@@ -468,6 +486,10 @@ public class Puzzle_Field : MonoBehaviour
     public void SetMove(bool b)
     {
         IsMove = !b;
+    }
+    public bool HasMove()
+    {
+        return IsMove;
     }
 
     private void SaveGAME()

@@ -135,11 +135,13 @@ public class Settings : MonoBehaviour{
 	}
 
 	public void UpdMusic(){
+		playFonMusic = PlayFonMusic.Instance();
 		if(playFonMusic)
 			playFonMusic.SetMute(!GetMusic());
 	}
 
 	public void UpdSound(){
+		playButtonSound = PlayButtonSound.Instance();
 		if(playButtonSound)
 			playButtonSound.SetMute(!GetSound());
 	}

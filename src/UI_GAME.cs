@@ -64,7 +64,7 @@ public class UI_GAME : MonoBehaviour
     public string NameLevelBack = string.Empty;
     public string NameLevelMenu = string.Empty;
 
-    private GAME game;
+    private Puzzle_Field game;
     private PlayButtonSound playButtonSound;
     private Settings settings;
     
@@ -87,7 +87,7 @@ public class UI_GAME : MonoBehaviour
 
     void Start()
     {
-        game = GAME.Instance();
+        game = Puzzle_Field.Instance();
         playButtonSound = PlayButtonSound.Instance();
         settings = Settings.Instance();
         Reklama = MyADs.getInstance();
@@ -284,6 +284,11 @@ public class UI_GAME : MonoBehaviour
         );
 
         RateField.SetActive(false);
+        if (settings.HasShowRate())
+        {
+            RateField.SetActive(true);
+            game.SetPause(true);
+        }
         if (settings.HasAd)
         {
             // The cameras are sized for the banner before the first interstitial.
@@ -302,7 +307,7 @@ public class UI_GAME : MonoBehaviour
                 playButtonSound.PlaySound();
                 if (game != null)
                 {
-                    game.SetMove();
+                    game.SetMove(game.HasMove());
                 }
                 UpdMove();
             }
@@ -501,11 +506,13 @@ public class UI_GAME : MonoBehaviour
     {
         Image imgMusic = Music.GetComponent<Image>();
         imgMusic.sprite = settings.GetMusic() == true ? MusicOn : MusicOff;
+        settings.UpdMusic();
     }
     void UpdSound()
     {
         Image imgSound = Sound.GetComponent<Image>();
         imgSound.sprite = settings.GetSound() == true ? SoundOn : SoundOff;
+        settings.UpdSound();
     }
 
     void SetBackgr()

@@ -33,6 +33,8 @@ public class UI_Levels : MonoBehaviour
 
     [Space(20)]
     public GridLayoutGroup Grid;
+    public GameObject PrefabLevel;
+    public string nameGame = "GAME";
     public Camera UICam;
 
     private PlayButtonSound playButtonSound;
@@ -115,6 +117,21 @@ public class UI_Levels : MonoBehaviour
         }
         SetBackgr();
 
+        //Levels: one item per played complexity and level
+        for (int c = 0; c <= (int)Complexity.heavy; c++)
+        {
+            for (int i = 0; i < settings.SpriteLevels.Count; i++)
+            {
+                GameObject go = Instantiate(PrefabLevel);
+                go.transform.SetParent(Grid.transform, false);
+                LevelItem LI = go.GetComponent<LevelItem>();
+                LI.Sp = settings.SpriteLevels[i];
+                LI.complexity = (Complexity)c;
+                LI.level = i;
+                LI.nameGame = nameGame;
+            }
+        }
+
         //MoreGames
         if (settings.typeMarket == TypeMarket.AMAZON)
         {
@@ -171,11 +188,13 @@ public class UI_Levels : MonoBehaviour
     {
         Image imgMusic = Music.GetComponent<Image>();
         imgMusic.sprite = settings.GetMusic() == true ? MusicOn : MusicOff;
+        settings.UpdMusic();
     }
     void UpdSound()
     {
         Image imgSound = Sound.GetComponent<Image>();
         imgSound.sprite = settings.GetSound() == true ? SoundOn : SoundOff;
+        settings.UpdSound();
     }
 
     void SetBackgr()
