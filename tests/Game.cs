@@ -101,11 +101,12 @@ public sealed class Game
         float left = start.Min(p => p.X1), bottom = start.Min(p => p.Y1);
         int rows = start.Max(p => p.Row) + 1;
         for (int round = 0; round < 4 && !Puzzle_Field.Instance().HasEnd(); round++)
-            foreach (Piece p in Pieces().OrderBy(p => p.Row).ThenBy(p => p.Col))
+            foreach (Piece p in Pieces().OrderBy(p => p.Row).ThenBy(p => p.Col).TakeWhile(p => !Puzzle_Field.Instance().HasEnd()))
             {
                 Piece now = Pieces().First(q => q.Name == p.Name);
                 float w = now.X2 - now.X1, h = now.Y2 - now.Y1;
                 Drag(now, left + p.Col * w - now.X1, bottom + (rows - 1 - p.Row) * h - now.Y1);
+                Do("wait 0.02");
             }
     }
 }

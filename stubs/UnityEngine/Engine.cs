@@ -265,6 +265,18 @@ namespace UnityEngine
             finally { building--; }
             WakeAll();
             EndOfFrame();
+            StartAll();
+        }
+
+        /// Start for the behaviours that have not had it; nothing is seen between a load and this.
+        static void StartAll()
+        {
+            foreach (MonoBehaviour b in Running())
+                if (!b.started && !b.destroyed)
+                {
+                    b.started = true;
+                    Send(b, "Start");
+                }
         }
 
         static void EndOfFrame()
@@ -287,12 +299,7 @@ namespace UnityEngine
         public static void Frame()
         {
             frame++;
-            foreach (MonoBehaviour b in Running())
-                if (!b.started && !b.destroyed)
-                {
-                    b.started = true;
-                    Send(b, "Start");
-                }
+            StartAll();
             foreach (MonoBehaviour b in Running()) if (b.started && !b.destroyed) Send(b, "FixedUpdate");
             foreach (MonoBehaviour b in Running()) if (b.started && !b.destroyed) Send(b, "Update");
             foreach (Routine r in routines.ToArray())
