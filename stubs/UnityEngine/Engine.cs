@@ -377,7 +377,6 @@ namespace UnityEngine
         public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
         public static bool GetMouseButtonDown(int button) { return button == 0 && down; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && up; }
-        public static bool GetMouseButton(int button) { return button == 0 && held; }
         internal static void Clear() { down = up = false; }
     }
 
@@ -396,7 +395,7 @@ namespace UnityEngine
         public static Resolution currentResolution { get { return new Resolution { width = width, height = height }; } }
     }
 
-    public enum DeviceType { Unknown, Handheld, Console, Desktop }
+    public enum DeviceType { Desktop }
 
     /// This machine's figures where .NET has them.
     public static class SystemInfo
@@ -445,7 +444,6 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static void Log(object message) { Application.Log(message + "", StackTraceUtility.ExtractStackTrace(), LogType.Log); }
         public static void LogError(object message)
         {
             Engine.Print("error " + message);

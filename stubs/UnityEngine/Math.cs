@@ -1,14 +1,8 @@
-// Part of the plain stand-in of the Unity engine used to run the game's scripts outside Unity.
+// Part of the plain stand-in of the Unity engine that runs the game's scripts outside Unity: the maths.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
-    internal static class MathFormat
-    {
-        public static string F(float v) => v.ToString("F2", CultureInfo.InvariantCulture);
-    }
-
     public struct Vector2
     {
         public float x, y;
@@ -16,23 +10,11 @@ namespace UnityEngine
         public Vector2(float x, float y) { this.x = x; this.y = y; }
 
         public static Vector2 zero => new Vector2(0f, 0f);
-        public static Vector2 one => new Vector2(1f, 1f);
 
-        public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
-        public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-        public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-        public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
-        public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
-        public static bool operator ==(Vector2 a, Vector2 b) => a.x == b.x && a.y == b.y;
-        public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
 
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0f);
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-
-        public override bool Equals(object obj) => obj is Vector2 v && x.Equals(v.x) && y.Equals(v.y);
-        public override int GetHashCode() => HashCode.Combine(x, y);
-        public override string ToString() => "(" + MathFormat.F(x) + ", " + MathFormat.F(y) + ")";
     }
 
     public struct Vector3
@@ -43,11 +25,7 @@ namespace UnityEngine
         public Vector3(float x, float y) { this.x = x; this.y = y; z = 0f; }
 
         public static Vector3 zero => new Vector3(0f, 0f, 0f);
-        public static Vector3 one => new Vector3(1f, 1f, 1f);
         public static Vector3 back => new Vector3(0f, 0f, -1f);
-        public static Vector3 forward => new Vector3(0f, 0f, 1f);
-        public static Vector3 up => new Vector3(0f, 1f, 0f);
-        public static Vector3 right => new Vector3(1f, 0f, 0f);
 
         public float magnitude => (float)Math.Sqrt((double)x * x + (double)y * y + (double)z * z);
 
@@ -55,16 +33,8 @@ namespace UnityEngine
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-        public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
         public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
-        public static bool operator ==(Vector3 a, Vector3 b) => a.x == b.x && a.y == b.y && a.z == b.z;
-        public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
-
-        public override bool Equals(object obj) => obj is Vector3 v && x.Equals(v.x) && y.Equals(v.y) && z.Equals(v.z);
-        public override int GetHashCode() => HashCode.Combine(x, y, z);
-        public override string ToString() => "(" + MathFormat.F(x) + ", " + MathFormat.F(y) + ", " + MathFormat.F(z) + ")";
     }
 
     public struct Quaternion
@@ -82,11 +52,6 @@ namespace UnityEngine
             double half = angleDegrees * Math.PI / 360.0;
             double s = Math.Sin(half) / len;
             return new Quaternion((float)(axis.x * s), (float)(axis.y * s), (float)(axis.z * s), (float)Math.Cos(half));
-        }
-
-        public static Quaternion Euler(float x, float y, float z)
-        {
-            return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
         }
 
         public static Quaternion operator *(Quaternion a, Quaternion b)
@@ -155,16 +120,6 @@ namespace UnityEngine
             if (d > 360.0 - 1e-4) d = 0.0;
             return (float)d + 0f;
         }
-
-        private const float Tolerance = 1e-5f;
-
-        public static bool operator ==(Quaternion a, Quaternion b) =>
-            Math.Abs(a.x - b.x) <= Tolerance && Math.Abs(a.y - b.y) <= Tolerance &&
-            Math.Abs(a.z - b.z) <= Tolerance && Math.Abs(a.w - b.w) <= Tolerance;
-        public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
-
-        public override bool Equals(object obj) => obj is Quaternion q && x.Equals(q.x) && y.Equals(q.y) && z.Equals(q.z) && w.Equals(q.w);
-        public override int GetHashCode() => HashCode.Combine(x, y, z, w);
     }
 
     public struct Rect
@@ -178,17 +133,8 @@ namespace UnityEngine
         public float width { get => _width; set => _width = value; }
         public float height { get => _height; set => _height = value; }
 
-        public float xMin => _x;
-        public float yMin => _y;
         public float xMax => _x + _width;
         public float yMax => _y + _height;
-        public Vector2 size => new Vector2(_width, _height);
-        public Vector2 center => new Vector2(_x + _width / 2f, _y + _height / 2f);
-
-        public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
-
-        public override string ToString() =>
-            "(x:" + MathFormat.F(_x) + ", y:" + MathFormat.F(_y) + ", width:" + MathFormat.F(_width) + ", height:" + MathFormat.F(_height) + ")";
     }
 
     public struct Bounds
@@ -197,9 +143,6 @@ namespace UnityEngine
 
         public Vector3 center { get; set; }
         public Vector3 size { get; set; }
-        public Vector3 extents => size / 2f;
-        public Vector3 min => center - extents;
-        public Vector3 max => center + extents;
     }
 
     public struct Color
@@ -208,17 +151,6 @@ namespace UnityEngine
 
         public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
         public Color(float r, float g, float b) { this.r = r; this.g = g; this.b = b; a = 1f; }
-
-        public static Color white => new Color(1f, 1f, 1f, 1f);
-        public static Color black => new Color(0f, 0f, 0f, 1f);
-        public static Color clear => new Color(0f, 0f, 0f, 0f);
-        public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1f);
-
-        public static bool operator ==(Color x, Color y) => x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
-        public static bool operator !=(Color x, Color y) => !(x == y);
-
-        public override bool Equals(object obj) => obj is Color c && r.Equals(c.r) && g.Equals(c.g) && b.Equals(c.b) && a.Equals(c.a);
-        public override int GetHashCode() => HashCode.Combine(r, g, b, a);
     }
 
     public class RectOffset
@@ -234,17 +166,8 @@ namespace UnityEngine
 
     public static class Mathf
     {
-        public const float PI = (float)Math.PI;
-
         public static float Abs(float f) => Math.Abs(f);
-        public static int Abs(int i) => Math.Abs(i);
         public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
-        public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
-        public static float Min(float a, float b) => a < b ? a : b;
-        public static float Max(float a, float b) => a > b ? a : b;
-        public static float Round(float f) => (float)Math.Round(f);
-        public static bool Approximately(float a, float b) =>
-            Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8f);
     }
 
     public static class Random
@@ -256,10 +179,6 @@ namespace UnityEngine
         public static int Range(int minInclusive, int maxExclusive) =>
             maxExclusive <= minInclusive ? minInclusive : rng.Next(minInclusive, maxExclusive);
 
-        public static float Range(float min, float max) => min + (float)Unit() * (max - min);
-
-        public static float value => (float)Unit();
-
-        private static double Unit() => rng.Next(0, int.MaxValue) / (double)(int.MaxValue - 1);
+        public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
     }
 }

@@ -1,11 +1,12 @@
-// Part of the plain stand-in of the Unity engine used to run the game's scripts outside Unity.
+// Part of the plain stand-in of the Unity engine that runs the game's scripts outside Unity: pictures,
+// sprites and materials.
 using System;
 using System.Collections.Generic;
 using System.IO;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { Alpha8, RGB24, RGBA32, ARGB32 }
+    public enum TextureFormat { RGBA32 }
 
     public class Texture : Object
     {
@@ -25,26 +26,9 @@ namespace UnityEngine
             w = width;
             h = height;
             pixels = new Color[width * height];
-            for (int i = 0; i < pixels.Length; i++) pixels[i] = new Color(0f, 0f, 0f, 0f);
         }
 
         public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
-
-        public Color GetPixel(int x, int y)
-        {
-            if (w == 0 || h == 0) return new Color(0f, 0f, 0f, 0f);
-            x = Math.Clamp(x, 0, w - 1);
-            y = Math.Clamp(y, 0, h - 1);
-            return pixels[y * w + x];
-        }
-
-        public void SetPixel(int x, int y, Color c)
-        {
-            if (x < 0 || y < 0 || x >= w || y >= h) return;
-            pixels[y * w + x] = c;
-        }
-
-        public Color[] GetPixels() => (Color[])pixels.Clone();
 
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
@@ -60,15 +44,6 @@ namespace UnityEngine
             if (colors == null || colors.Length != pixels.Length)
                 throw new ArgumentException("SetPixels needs exactly width*height colors.");
             Array.Copy(colors, pixels, pixels.Length);
-        }
-
-        public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
-        {
-            CheckBlock(x, y, blockWidth, blockHeight);
-            if (colors == null || colors.Length < blockWidth * blockHeight)
-                throw new ArgumentException("SetPixels needs blockWidth*blockHeight colors.");
-            for (int row = 0; row < blockHeight; row++)
-                Array.Copy(colors, row * blockWidth, pixels, (y + row) * w + x, blockWidth);
         }
 
         public void Apply() { }
@@ -138,7 +113,6 @@ namespace UnityEngine
             return sprite;
         }
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
     }
 
     public class Shader : Object
@@ -162,10 +136,7 @@ namespace UnityEngine
         public Shader shader { get; }
 
         public void SetTexture(string name, Texture t) { textures[name] = t; }
-        public Texture GetTexture(string name) => textures.TryGetValue(name, out var t) ? t : null;
         public void SetTextureOffset(string name, Vector2 v) { offsets[name] = v; }
-        public Vector2 GetTextureOffset(string name) => offsets.TryGetValue(name, out var v) ? v : Vector2.zero;
         public void SetTextureScale(string name, Vector2 v) { scales[name] = v; }
-        public Vector2 GetTextureScale(string name) => scales.TryGetValue(name, out var v) ? v : Vector2.one;
     }
 }
