@@ -137,7 +137,7 @@ namespace UnityEngine
                         else if (v is Array a) f.SetValue(c, a.Clone());
                         else if (v is IList && v.GetType().IsGenericType) f.SetValue(c, Activator.CreateInstance(v.GetType(), v));
                     }
-            WakeAll();
+            if (building == 0) WakeAll();
             return map[original];
         }
 
@@ -307,10 +307,14 @@ namespace UnityEngine
                 if (!r.owner || !r.owner.gameObject.activeInHierarchy) routines.Remove(r);
                 else if (Ready(r) && !Step(r)) routines.Remove(r);
             }
+            AsyncOperation loaded = null;
             foreach (AsyncOperation op in loading.ToArray())
             {
                 op.progress = Math.Min(1f, op.progress + 0.2f);
-                if (op.progress >= 1f) pendingLoad = op.scene;
+                if (op.progress < 1f) continue;
+                pendingLoad = op.scene;
+                loaded = op;
+                loading.Remove(op);
             }
             EndOfFrame();
             if (pendingLoad != null)
@@ -318,8 +322,7 @@ namespace UnityEngine
                 string name = pendingLoad;
                 pendingLoad = null;
                 LoadScene(name);
-                foreach (AsyncOperation op in loading) op.isDone = true;
-                loading.Clear();
+                if (loaded != null) loaded.isDone = true;
             }
             Input.Clear();
         }
@@ -360,7 +363,7 @@ namespace UnityEngine
         public static float time { get { return (float)(Engine.frame * (double)Engine.FrameTime); } }
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Ended }
 
     public struct Touch
     {
