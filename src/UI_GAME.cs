@@ -94,6 +94,9 @@ public class UI_GAME : MonoBehaviour
 
         UpdMusic();
         UpdSound();
+        // This screen's music and sound players follow the stored settings.
+        settings.UpdMusic();
+        settings.UpdSound();
 
         if (settings.GetComplexity() != Complexity.none)
         {
@@ -506,13 +509,11 @@ public class UI_GAME : MonoBehaviour
     {
         Image imgMusic = Music.GetComponent<Image>();
         imgMusic.sprite = settings.GetMusic() == true ? MusicOn : MusicOff;
-        settings.UpdMusic();
     }
     void UpdSound()
     {
         Image imgSound = Sound.GetComponent<Image>();
         imgSound.sprite = settings.GetSound() == true ? SoundOn : SoundOff;
-        settings.UpdSound();
     }
 
     void SetBackgr()

@@ -52,6 +52,9 @@ public class UI_Levels : MonoBehaviour
 
         UpdMusic();
         UpdSound();
+        // This screen's music and sound players follow the stored settings.
+        settings.UpdMusic();
+        settings.UpdSound();
 
         // Applied early when ads are on. FixedUpdate re-checks every step regardless.
         if (settings.HasAd)
@@ -188,13 +191,11 @@ public class UI_Levels : MonoBehaviour
     {
         Image imgMusic = Music.GetComponent<Image>();
         imgMusic.sprite = settings.GetMusic() == true ? MusicOn : MusicOff;
-        settings.UpdMusic();
     }
     void UpdSound()
     {
         Image imgSound = Sound.GetComponent<Image>();
         imgSound.sprite = settings.GetSound() == true ? SoundOn : SoundOff;
-        settings.UpdSound();
     }
 
     void SetBackgr()
