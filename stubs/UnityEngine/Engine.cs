@@ -175,11 +175,7 @@ namespace UnityEngine
 
         internal static Object Find(Type type)
         {
-            foreach (GameObject go in live)
-                if (IsLive(go) && go.activeInHierarchy)
-                    foreach (Component c in go.components)
-                        if (type.IsInstanceOfType(c) && !c.destroyed) return c;
-            return null;
+            return Live<Component>().Find(type.IsInstanceOfType);
         }
 
         /// Takes effect at the end of the frame.
@@ -203,7 +199,7 @@ namespace UnityEngine
             }
             GameObject go = (GameObject)obj;
             foreach (Transform child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
-            foreach (Component comp in go.components) if (comp.enabledSent) { comp.enabledSent = false; Send(comp, "OnDisable"); }
+            Disable(go);
             foreach (Component comp in go.components) { if (comp.awoken) Send(comp, "OnDestroy"); comp.destroyed = true; }
             go.destroyed = true;
             go.transform.SetParent(null, false);
