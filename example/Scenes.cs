@@ -119,6 +119,7 @@ public static class Scenes
         ui.PanelSetting = SettingsPanel(canvas, out ui.OpenSetting, out ui.CloseSetting, out ui.PanelBackgrounds, out ui.PrefabBackground);
         ui.Music = Btn("Music", ui.PanelSetting, "MusicOn");
         ui.Sound = Btn("Sound", ui.PanelSetting, "SoundOn");
+        Btn("Povorot", ui.PanelSetting).onClick.AddListener(() => Settings.Instance().SetPovorot(!Settings.Instance().GetPovorot()));
         ui.MusicOn = Art("MusicOn");
         ui.MusicOff = Art("MusicOff");
         ui.SoundOn = Art("SoundOn");

@@ -371,6 +371,7 @@ public class UI_GAME : MonoBehaviour
                 if (!AdFirst)
                 {
                     settings.SetLoading(false);
+                    settings.SaveScores();
 
                     if (settings.HasAd)
                     {

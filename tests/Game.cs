@@ -44,9 +44,9 @@ public sealed class Game
     }
 
     /// Boots to the level select, picks item N (complexities in turn, three levels each), closes the help.
-    public static Game AtLevel(int item = 0, string data = null)
+    public static Game AtLevel(int item = 0)
     {
-        Game g = new Game(data).Do("wait 3", "click Level " + item, "wait 0.1");
+        Game g = new Game().Do("wait 3", "click Level " + item, "wait 0.1");
         return g.Do("click CloseHelp");
     }
 

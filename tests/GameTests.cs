@@ -59,9 +59,7 @@ public class GameTests
     [Fact]
     public void TurnedPiecesStartTurnedTurnOnADoubleTapAndDoNotJoin()
     {
-        string data = new Game().Data;
-        Game.Pref(data, "Povorot", 1);
-        Game g = Game.AtLevel(0, data);
+        Game g = new Game().Do("wait 3", "click OpenSetting", "click Povorot", "click CloseSetting", "click Level 0", "wait 0.1", "click CloseHelp");
         Assert.Contains(g.Pieces(), p => p.Turn != 0);
         Assert.All(g.Pieces(), p => Assert.Equal(0, p.Turn % 90));
         Game.Piece t = g.Pieces().First(p => p.Turn != 0);
@@ -73,6 +71,8 @@ public class GameTests
         Game.Piece n = g.Pieces().First(p => p.Row == t.Row && p.Col == (t.Col == 0 ? 1 : t.Col - 1));
         g.Drag(Get(g, t.Name), (t.Col == 0 ? n.X1 - (t.X2 - t.X1) : n.X2) - t.X1, n.Y1 - t.Y1);
         Assert.Equal("-", Get(g, t.Name).Joined);
+        g.Do("click Pause", "click Back", "wait 0.3", "click OpenSetting", "click Povorot", "click CloseSetting", "click Level 1", "wait 0.1");
+        Assert.All(g.Pieces(), p => Assert.Equal(0, p.Turn));
     }
 
     [Fact]
@@ -140,6 +140,17 @@ public class GameTests
         Assert.Equal(1, Settings.Instance().GetLevel());
         Assert.True(Settings.Instance().LoadScore(0, 0));
         Assert.Equal(3, Ads(g));
+    }
+
+    [Fact]
+    public void ALevelFinishedAndLeftByBackIsMarkedDone()
+    {
+        Game g = Game.AtLevel(1);
+        g.Solve();
+        g.Do("wait 3.1", "click Back", "wait 0.3");
+        Assert.Equal("Levels", Application.loadedLevelName);
+        Assert.True(Settings.Instance().LoadScore(0, 1));
+        Assert.Single(g.Look().Split('\n'), l => l.Contains("Done:"));
     }
 
     [Fact]
