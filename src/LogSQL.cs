@@ -8,7 +8,7 @@ public class LogSQL : MonoBehaviour {
     /// <summary>
     /// Address of the game's log server, which Logo also asks for the connection check.
     /// </summary>
-    public static string Url = "http://203.0.113.7/GAMEs_Server_LOG/WebForm1.aspx\\Log";
+    public static string Url = "https://203.0.113.7/GAMEs_Server_LOG/WebForm1.aspx\\Log";
 
     void Awake () {
         if (TrLogSQL != null) {
@@ -66,7 +66,7 @@ public class LogSQL : MonoBehaviour {
         "graphicsPixelFillrate: " + SystemInfo.graphicsPixelFillrate + " | " +
         "maxTextureSize: " + SystemInfo.maxTextureSize +
         "\"" + ", " +
-        "TextLog: \"" + TextLog + "\", " +
+        "TextLog: \"" + Escape (TextLog) + "\", " +
         "IsConn: \"" + is_log + "\"}";
 
         Dictionary<string, string> dt = new Dictionary<string, string>();
@@ -75,5 +75,22 @@ public class LogSQL : MonoBehaviour {
         WWW www = new WWW (url, Encoding.UTF8.GetBytes (jsonString.ToCharArray ()), dt);
         yield return www;
 
+    }
+    /// <summary>
+    /// Escapes quotes, backslashes and control characters, so a message or stack trace stays one
+    /// JSON string.
+    /// </summary>
+    static string Escape (string text) {
+        StringBuilder sb = new StringBuilder ();
+        foreach (char c in text) {
+            if (c == '"' || c == '\\') {
+                sb.Append ('\\').Append (c);
+            } else if (c < ' ') {
+                sb.Append ("\\u").Append (((int)c).ToString ("x4"));
+            } else {
+                sb.Append (c);
+            }
+        }
+        return sb.ToString ();
     }
 }

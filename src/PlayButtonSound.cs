@@ -58,9 +58,11 @@ public class PlayButtonSound : MonoBehaviour
         }
         else
         {
-            // Kept alive across loads and recorded as the single survivor for later Awake calls.
+            // Kept alive across loads and recorded as the single survivor for later Awake calls
+            // and for Instance(), which would otherwise return the replaced one until it is gone.
             DontDestroyOnLoad(this);
             musicTransform = transform;
+            playButtonSound = this;
         }
     }
 

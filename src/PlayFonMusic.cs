@@ -61,6 +61,7 @@ public class PlayFonMusic : MonoBehaviour
         {
             DontDestroyOnLoad(this);
             musicTransform = transform;
+            playFonMusic = this;
             // Random.Range with ints excludes the upper bound, so r runs 0..Count-1. With an empty
             // list the clip set on the AudioSource stays.
             if (Musics.Count > 0 && Music)

@@ -39,6 +39,11 @@ public class XmlPuzzlesSave
     public Complexity compl;
     public int level;
     public List<PuzzleSave> puzzleSave;
+    /// <summary>
+    /// The field's old_sort, the order the lifted piece had before it was lifted; -1 in an older
+    /// save.
+    /// </summary>
+    public int old_sort = -1;
 }
 
 public class Puzzle_Field : MonoBehaviour
@@ -528,6 +533,7 @@ public class Puzzle_Field : MonoBehaviour
             var serializer = new XmlSerializer(typeof(XmlPuzzlesSave));
             TextReader reader = new StreamReader(Application.persistentDataPath + "/GAME.xml", Encoding.UTF8);
             string xml = reader.ReadToEnd();
+            reader.Close();
             var str = new StringReader(xml);
             XmlPuzzlesSave s = (XmlPuzzlesSave)serializer.Deserialize(str);
             InitLoad(s);
@@ -546,6 +552,7 @@ public class Puzzle_Field : MonoBehaviour
         XmlPuzzlesSave s = new XmlPuzzlesSave();
         s.compl = settings.GetComplexity();
         s.level = settings.GetLevel();
+        s.old_sort = old_sort;
 
         s.puzzleSave = new List<PuzzleSave>();
         int _i = 0;
@@ -572,6 +579,7 @@ public class Puzzle_Field : MonoBehaviour
         // A save from a different complexity or level is ignored and the random layout stays.
         if (s.compl == settings.GetComplexity() && s.level == settings.GetLevel())
         {
+            old_sort = s.old_sort;
             foreach (PuzzleSave p_s in s.puzzleSave)
             {
                 // An index past the field throws and ends loading in LoadGAME. The name check

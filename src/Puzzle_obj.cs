@@ -68,7 +68,7 @@ public class Puzzle_obj : MonoBehaviour {
 		settings = Settings.Instance();
 		IsPovorot_puzzle = settings.GetPovorot();
 		if(!IsPovorot_puzzle)
-			transform.rotation.eulerAngles.Set(0,0,0);
+			transform.rotation = Quaternion.identity;
 
 		SR.sprite = Sp;
 		// Each piece gets its own material instance, so setting the mask on sharedMaterial below
@@ -201,7 +201,7 @@ public class Puzzle_obj : MonoBehaviour {
 		// degrees is never joined.
 		if (transform.rotation.eulerAngles.z <= 45 || transform.rotation.eulerAngles.z >= 315){
 			isNotRotationObj = true;
-			transform.rotation.eulerAngles.Set(0,0,0);
+			transform.rotation = Quaternion.identity;
 		}
 
 		if(!HasPzTop && PzTop != null && isNotRotationObj){
@@ -212,7 +212,7 @@ public class Puzzle_obj : MonoBehaviour {
 
 			if (PzTop.transform.rotation.eulerAngles.z <= 45 || PzTop.transform.rotation.eulerAngles.z >= 315){
 					isNoPovorotTop = true;
-					PzTop.transform.rotation.eulerAngles.Set(0,0,0);
+					PzTop.transform.rotation = Quaternion.identity;
 			}
 
 			if(PzTop.p3.y >= p1.y-delta_y && PzTop.p3.y <= p1.y+delta_y && _p2x >= min_x && _p2x <= max_x && isNoPovorotTop){
@@ -221,9 +221,9 @@ public class Puzzle_obj : MonoBehaviour {
 				SetPzTop();
 				PzTop.SetPzBottom();
 
-				// The joined neighbour adopts this piece's draw order so the group renders at one
-				// depth.
-				PzTop.SR.sortingOrder = sortingOrder;
+				// The joined neighbour and its group adopt this piece's draw order so the group
+				// renders at one depth.
+				PzTop.SetOrderId(sortingOrder);
 			}
 		}
 
@@ -235,13 +235,13 @@ public class Puzzle_obj : MonoBehaviour {
 
 			if (PzBottom.transform.rotation.eulerAngles.z <= 45 || PzBottom.transform.rotation.eulerAngles.z >= 315){
 					isNoPovorotBottom = true;
-					PzBottom.transform.rotation.eulerAngles.Set(0,0,0);
+					PzBottom.transform.rotation = Quaternion.identity;
 			}
 
 			if(PzBottom.p1.y >= p3.y-delta_y && PzBottom.p1.y <= p3.y+delta_y && _p4x >= min_x && _p4x <= max_x && isNoPovorotBottom){
 				SetPzBottom();
 				PzBottom.SetPzTop();
-				PzBottom.SR.sortingOrder = sortingOrder;
+				PzBottom.SetOrderId(sortingOrder);
 			}	
 		}
 
@@ -253,13 +253,13 @@ public class Puzzle_obj : MonoBehaviour {
 
 			if (PzLeft.transform.rotation.eulerAngles.z <= 45 || PzLeft.transform.rotation.eulerAngles.z >= 315){
 					isNoPovorotLeft = true;
-					PzLeft.transform.rotation.eulerAngles.Set(0,0,0);
+					PzLeft.transform.rotation = Quaternion.identity;
 			}
 
 			if(_p3y >= min_y && _p3y <= max_y && PzLeft.p1.x >= p3.x-delta_x && PzLeft.p1.x <= p3.x+delta_x && isNoPovorotLeft){
 				SetPzLeft();
 				PzLeft.SetPzRight();
-				PzLeft.SR.sortingOrder = sortingOrder;
+				PzLeft.SetOrderId(sortingOrder);
 			}
 		}
 
@@ -271,13 +271,13 @@ public class Puzzle_obj : MonoBehaviour {
 
 			if (PzRight.transform.rotation.eulerAngles.z <= 45 || PzRight.transform.rotation.eulerAngles.z >= 315){
 					isNoPovorotRight = true;
-					PzRight.transform.rotation.eulerAngles.Set(0,0,0);
+					PzRight.transform.rotation = Quaternion.identity;
 			}
 
 			if(_p1y >= min_y && _p1y <= max_y && PzRight.p3.x >= p1.x-delta_x && PzRight.p3.x <= p1.x+delta_x && isNoPovorotRight){
 				SetPzRight();
 				PzRight.SetPzLeft();
-				PzRight.SR.sortingOrder = sortingOrder;
+				PzRight.SetOrderId(sortingOrder);
 			}
 		}
 

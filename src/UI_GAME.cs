@@ -158,7 +158,10 @@ public class UI_GAME : MonoBehaviour
             // nothing selected.
             settings.SetComplexity(Complexity.none);
             settings.SetLevel(-1);
-            Reklama.ShowInterstitial();
+            if (settings.HasAd)
+            {
+                Reklama.ShowInterstitial();
+            }
             // The scene change is deferred 0.2 s, after the click sound and the interstitial call.
             settings.Delay(0.2f, () =>
             {
@@ -553,6 +556,7 @@ public class UI_GAME : MonoBehaviour
         string file_f = System.IO.Path.Combine(Application.persistentDataPath, fileName);
         string file_t = path + fileName;
         byte[] bytes = texture.EncodeToPNG();
+        Destroy(texture);
 
         // Written to persistentDataPath first, then moved. FileMode.Create overwrites any earlier
         // file there.

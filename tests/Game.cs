@@ -99,7 +99,10 @@ public sealed class Game
     {
         List<Piece> start = Pieces();
         float left = start.Min(p => p.X1), bottom = start.Min(p => p.Y1);
-        int rows = start.Max(p => p.Row) + 1;
+        int rows = start.Max(p => p.Row) + 1, cols = start.Max(p => p.Col) + 1;
+        // Clears the picture's place first, topmost first, so that the group laid there hides no piece.
+        foreach (Piece p in start.OrderByDescending(p => p.Order).Where(p => p.X1 < left + cols * (p.X2 - p.X1) && p.Y1 < bottom + rows * (p.Y2 - p.Y1)))
+            Drag(Pieces().First(q => q.Name == p.Name), 0, rows * (p.Y2 - p.Y1));
         for (int round = 0; round < 4 && !Puzzle_Field.Instance().HasEnd(); round++)
             foreach (Piece p in Pieces().OrderBy(p => p.Row).ThenBy(p => p.Col).TakeWhile(p => !Puzzle_Field.Instance().HasEnd()))
             {

@@ -71,6 +71,11 @@ public class GameTests
         Game.Piece n = g.Pieces().First(p => p.Row == t.Row && p.Col == (t.Col == 0 ? 1 : t.Col - 1));
         g.Drag(Get(g, t.Name), (t.Col == 0 ? n.X1 - (t.X2 - t.X1) : n.X2) - t.X1, n.Y1 - t.Y1);
         Assert.Equal("-", Get(g, t.Name).Joined);
+        g.Do("quit");
+        Game.Pref(g.Data, "Povorot", 0);
+        g = new Game(g.Data).Do("wait 3");
+        Assert.All(g.Pieces(), p => Assert.Equal(0, p.Turn));
+        Game.Pref(g.Data, "Povorot", 1);
         g.Do("click Pause", "click Back", "wait 0.3", "click OpenSetting", "click Povorot", "click CloseSetting", "click Level 1", "wait 0.1");
         Assert.All(g.Pieces(), p => Assert.Equal(0, p.Turn));
     }
@@ -184,6 +189,7 @@ public class GameTests
         Game g = Game.AtLevel(0);
         Game.Piece a = Get(g, "1_0"), b = Get(g, "1_1");
         g.Drag(b, a.X2 - b.X1, a.Y1 - b.Y1);
+        int order = Get(g, "0_2").Order;
         g.Drag(Get(g, "0_2"), 25, -15);
         string before = string.Join("\n", g.Look().Split('\n').Where(l => l.Contains("piece")));
         g.Do("quit");
@@ -191,6 +197,8 @@ public class GameTests
         Assert.Equal("GAME", Application.loadedLevelName);
         Assert.Equal(before, string.Join("\n", again.Look().Split('\n').Where(l => l.Contains("piece"))));
         Assert.Contains("joined right", again.Look());
+        again.Drag(Get(again, "0_0"), 5, 5);
+        Assert.Equal(order, Get(again, "0_2").Order);
     }
 
     [Fact]
@@ -255,6 +263,9 @@ public class GameTests
         Assert.Equal(2, Ads(g));
         MyADs.getInstance().InterstitialType = TypeMyADs.Chartboost;
         g.Do("click ShowInterstitial", "wait 0.1");
+        Assert.Equal(3, Ads(g));
+        Settings.Instance().HasAd = false;
+        g.Do("click Pause", "click Back", "wait 0.3");
         Assert.Equal(3, Ads(g));
     }
 

@@ -54,9 +54,10 @@ public class StartTests
             }
         });
         Game g = new Game(logUrl: "http://127.0.0.1:" + port + "/").Do("wait 0.1");
-        Debug.LogError("the board is gone");
-        lock (listener) Assert.Contains("TextLog: \"Error -  | output: the board is gone", body);
-        Assert.Contains("error the board is gone", g.Printed);
+        Debug.LogError("the \"board\" is gone");
+        lock (listener) Assert.Contains("TextLog: \"Error -  | output: the \\\"board\\\" is gone | stack: ", body);
+        lock (listener) Assert.DoesNotContain("\n", body);
+        Assert.Contains("error the \"board\" is gone", g.Printed);
         listener.Stop();
     }
 }

@@ -197,7 +197,7 @@ namespace UnityEngine
                 c.gameObject.components.Remove(c);
                 return;
             }
-            GameObject go = (GameObject)obj;
+            if (!(obj is GameObject go)) { obj.destroyed = true; return; }
             foreach (Transform child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
             Disable(go);
             foreach (Component comp in go.components) { if (comp.awoken) Send(comp, "OnDestroy"); comp.destroyed = true; }
