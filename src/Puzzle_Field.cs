@@ -153,25 +153,25 @@ public class Puzzle_Field : MonoBehaviour
                         p.po.Upd(point);
                     }
 
-                    GameObject ObjMinSort = null;
+                    GameObject ObjTop = null;
                     foreach (Puzzle_obj p in sel_puzzles)
                     {
-                        if (ObjMinSort == null)
+                        if (ObjTop == null)
                         {
-                            ObjMinSort = p.gameObject;
+                            ObjTop = p.gameObject;
                         }
                         else
                         {
-                            if (p.GetComponent<SpriteRenderer>().sortingOrder > ObjMinSort.GetComponent<SpriteRenderer>().sortingOrder)
+                            if (p.GetComponent<SpriteRenderer>().sortingOrder > ObjTop.GetComponent<SpriteRenderer>().sortingOrder)
                             {
-                                ObjMinSort = p.gameObject;
+                                ObjTop = p.gameObject;
                             }
                         }
                     }
-                    if (ObjMinSort != null)
+                    if (ObjTop != null)
                     {
-                        UpdateSort(ObjMinSort);
-                        ObjMinSort.GetComponent<Puzzle_obj>().SetMove();
+                        UpdateSort(ObjTop);
+                        ObjTop.GetComponent<Puzzle_obj>().SetMove();
                     }
                 }
 
@@ -235,8 +235,8 @@ public class Puzzle_Field : MonoBehaviour
 
         // Margin in px for each side: 394.8 px wide gives ≈ 69.4. Outer sides of border pieces
         // drop it.
-        float church_w = 0.3515625f * width / 2;
-        float church_h = 0.3515625f * height / 2;
+        float margin_w = (1 - k_xy) * width / 2;
+        float margin_h = (1 - k_xy) * height / 2;
 
         // Orders are drawn without replacement, so every piece gets a distinct one.
         List<int> SortLayers = new List<int>();
@@ -272,14 +272,14 @@ public class Puzzle_Field : MonoBehaviour
                 float Yin = 0;
                 // Reads start one margin left of the cell, except in the first column, and one
                 // margin below it, except in the bottom row, so neighbours overlap.
-                if (ix > 0) Xin = church_w;
-                if (iy < _size_y - 1) Yin = church_h;
+                if (ix > 0) Xin = margin_w;
+                if (iy < _size_y - 1) Yin = margin_h;
 
                 float WIn = 0;
-                if (ix == 0 || ix == _size_x - 1) WIn = church_w;
+                if (ix == 0 || ix == _size_x - 1) WIn = margin_w;
 
                 float HIn = 0;
-                if (iy == 0 || iy == _size_y - 1) HIn = church_h;
+                if (iy == 0 || iy == _size_y - 1) HIn = margin_h;
 
                 float W = width - WIn;
                 float H = height - HIn;
@@ -295,7 +295,7 @@ public class Puzzle_Field : MonoBehaviour
 
                 // For border pieces the pivot moves toward the outer edge by half the trimmed
                 // margin's share of the piece size.
-                Sprite sprite = Sprite.Create(texture2D, rect, new Vector2(0.5f + (ix == 0 ? -1 : 1) * (ix == 0 || ix == _size_x - 1 ? church_w / W : 0) / 2, 0.5f + (iy == 0 ? 1 : -1) * (iy == 0 || iy == _size_y - 1 ? church_h / H : 0) / 2), Sp.pixelsPerUnit);
+                Sprite sprite = Sprite.Create(texture2D, rect, new Vector2(0.5f + (ix == 0 ? -1 : 1) * (ix == 0 || ix == _size_x - 1 ? margin_w / W : 0) / 2, 0.5f + (iy == 0 ? 1 : -1) * (iy == 0 || iy == _size_y - 1 ? margin_h / H : 0) / 2), Sp.pixelsPerUnit);
 
                 GameObject gobj = Instantiate(PuzzleObj);
                 // The "_row_column" suffix is what the save file matches on.
@@ -312,10 +312,10 @@ public class Puzzle_Field : MonoBehaviour
                 po.IndexMask = MI;
                 po.Field = this;
 
-                // For a border column church_w / width ≈ 0.176, so k_x ≈ 1.213; inner columns keep
+                // For a border column margin_w / width ≈ 0.176, so k_x ≈ 1.213; inner columns keep
                 // 1.
-                po.k_x = 1 / (1 - (ix == 0 || ix == _size_x - 1 ? (church_w / width) : 0));
-                po.k_y = 1 / (1 - (iy == 0 || iy == _size_y - 1 ? (church_h / height) : 0));
+                po.k_x = 1 / (1 - (ix == 0 || ix == _size_x - 1 ? (margin_w / width) : 0));
+                po.k_y = 1 / (1 - (iy == 0 || iy == _size_y - 1 ? (margin_h / height) : 0));
 
                 Puzzle_obj PzTop = null;
                 Puzzle_obj PzLeft = null;
