@@ -206,7 +206,7 @@ public class Puzzle_obj : MonoBehaviour {
 
 		if(!HasPzTop && PzTop != null && isNotRotationObj){
 
-			float _p2x = (PzTop.p1.x + PzTop.p3.x)/2;
+			float top_center_x = (PzTop.p1.x + PzTop.p3.x)/2;
 
 			bool isNoPovorotTop = false;
 
@@ -215,7 +215,7 @@ public class Puzzle_obj : MonoBehaviour {
 					PzTop.transform.rotation = Quaternion.identity;
 			}
 
-			if(PzTop.p3.y >= p1.y-delta_y && PzTop.p3.y <= p1.y+delta_y && _p2x >= min_x && _p2x <= max_x && isNoPovorotTop){
+			if(PzTop.p3.y >= p1.y-delta_y && PzTop.p3.y <= p1.y+delta_y && top_center_x >= min_x && top_center_x <= max_x && isNoPovorotTop){
 				// Both sides are flagged, so the link stays symmetric and either piece can drive
 				// the group.
 				SetPzTop();
@@ -229,7 +229,7 @@ public class Puzzle_obj : MonoBehaviour {
 
 		if(!HasPzBottom && PzBottom != null && isNotRotationObj){
 
-			float _p4x = (PzBottom.p1.x + PzBottom.p3.x)/2;
+			float bottom_center_x = (PzBottom.p1.x + PzBottom.p3.x)/2;
 
 			bool isNoPovorotBottom = false;
 
@@ -238,7 +238,7 @@ public class Puzzle_obj : MonoBehaviour {
 					PzBottom.transform.rotation = Quaternion.identity;
 			}
 
-			if(PzBottom.p1.y >= p3.y-delta_y && PzBottom.p1.y <= p3.y+delta_y && _p4x >= min_x && _p4x <= max_x && isNoPovorotBottom){
+			if(PzBottom.p1.y >= p3.y-delta_y && PzBottom.p1.y <= p3.y+delta_y && bottom_center_x >= min_x && bottom_center_x <= max_x && isNoPovorotBottom){
 				SetPzBottom();
 				PzBottom.SetPzTop();
 				PzBottom.SetOrderId(sortingOrder);
@@ -247,7 +247,7 @@ public class Puzzle_obj : MonoBehaviour {
 
 		if(!HasPzLeft && PzLeft != null && isNotRotationObj){
 
-			float _p3y = (PzLeft.p1.y + PzLeft.p3.y)/2;
+			float left_center_y = (PzLeft.p1.y + PzLeft.p3.y)/2;
 
 			bool isNoPovorotLeft = false;
 
@@ -256,7 +256,7 @@ public class Puzzle_obj : MonoBehaviour {
 					PzLeft.transform.rotation = Quaternion.identity;
 			}
 
-			if(_p3y >= min_y && _p3y <= max_y && PzLeft.p1.x >= p3.x-delta_x && PzLeft.p1.x <= p3.x+delta_x && isNoPovorotLeft){
+			if(left_center_y >= min_y && left_center_y <= max_y && PzLeft.p1.x >= p3.x-delta_x && PzLeft.p1.x <= p3.x+delta_x && isNoPovorotLeft){
 				SetPzLeft();
 				PzLeft.SetPzRight();
 				PzLeft.SetOrderId(sortingOrder);
@@ -265,7 +265,7 @@ public class Puzzle_obj : MonoBehaviour {
 
 		if(!HasPzRight && PzRight != null && isNotRotationObj){
 
-			float _p1y = (PzRight.p1.y + PzRight.p3.y)/2;
+			float right_center_y = (PzRight.p1.y + PzRight.p3.y)/2;
 
 			bool isNoPovorotRight = false;
 
@@ -274,7 +274,7 @@ public class Puzzle_obj : MonoBehaviour {
 					PzRight.transform.rotation = Quaternion.identity;
 			}
 
-			if(_p1y >= min_y && _p1y <= max_y && PzRight.p3.x >= p1.x-delta_x && PzRight.p3.x <= p1.x+delta_x && isNoPovorotRight){
+			if(right_center_y >= min_y && right_center_y <= max_y && PzRight.p3.x >= p1.x-delta_x && PzRight.p3.x <= p1.x+delta_x && isNoPovorotRight){
 				SetPzRight();
 				PzRight.SetPzLeft();
 				PzRight.SetOrderId(sortingOrder);
