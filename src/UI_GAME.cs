@@ -411,9 +411,9 @@ public class UI_GAME : MonoBehaviour
     }
 
     /// <summary>
-    /// Recomputes only when the banner height changes. Example: at 1600x1200, aa = (2+2)/2 = 2, so
-    /// the game camera starts 212 px from the left. With sizeH 100 its rect is (212,100,1388,1100).
-    /// jj is forced to 1, so the banner height is applied in raw pixels.
+    /// Recomputes only when the banner height changes. Example: at 1600x1200, scale = (2+2)/2 = 2,
+    /// so the game camera starts 212 px from the left. With sizeH 100 its rect is
+    /// (212,100,1388,1100). The banner height is applied in raw pixels.
     /// </summary>
     private void UpdCamSize()
     {
@@ -421,15 +421,12 @@ public class UI_GAME : MonoBehaviour
         if (GameCam != null && sizeAd != sizeH)
         {
             sizeAd = sizeH;
-            float y = 0;
-            y = sizeH;
-            float ii = (float)(Screen.width) / (float)(800);
-            float jj = (float)(Screen.height) / (float)(600);
-            float aa = (ii + jj) / 2.0f;
-            jj = 1;
+            float scale_x = (float)Screen.width / 800;
+            float scale_y = (float)Screen.height / 600;
+            float scale = (scale_x + scale_y) / 2.0f;
 
-            GameCam.pixelRect = new Rect(106 * aa, y * jj, Screen.width - 106 * aa, Screen.height - sizeH * jj);
-            UICam.pixelRect = new Rect(0, y * jj, Screen.width, Screen.height - sizeH * jj);
+            GameCam.pixelRect = new Rect(106 * scale, sizeH, Screen.width - 106 * scale, Screen.height - sizeH);
+            UICam.pixelRect = new Rect(0, sizeH, Screen.width, Screen.height - sizeH);
         }
     }
 

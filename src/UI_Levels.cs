@@ -176,12 +176,10 @@ public class UI_Levels : MonoBehaviour
         if (UICam != null && sizeAd != sizeH)
         {
             sizeAd = sizeH;
-            float x = 0;
-            float y = 0;
 
             // The viewport starts sizeH px up and is that much shorter. Example: 1080x1920 with
             // sizeH 150 gives (0,150,1080,1770).
-            UICam.pixelRect = new Rect(x, sizeH + y, Screen.width, Screen.height - sizeH);
+            UICam.pixelRect = new Rect(0, sizeH, Screen.width, Screen.height - sizeH);
             // Only the top padding is zeroed. The other sides are kept.
             Grid.padding = new RectOffset(Grid.padding.left, Grid.padding.right, 0, Grid.padding.bottom);
         }
