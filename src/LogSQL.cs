@@ -38,9 +38,8 @@ public class LogSQL : MonoBehaviour {
         log += " | stack: " + stacktrace + StackTraceUtility.ExtractStackTrace ();
         StartCoroutine (Save (log, 0));
     }
-    public static IEnumerator Save (string TextLog, int is_log) {
+    public static IEnumerator Save (string TextLog, int is_conn) {
     
-		string url = Url;
         string jsonString =
         "{ " +
         "ProductName: \"" + Application.productName + "\", " +
@@ -67,12 +66,12 @@ public class LogSQL : MonoBehaviour {
         "maxTextureSize: " + SystemInfo.maxTextureSize +
         "\"" + ", " +
         "TextLog: \"" + Escape (TextLog) + "\", " +
-        "IsConn: \"" + is_log + "\"}";
+        "IsConn: \"" + is_conn + "\"}";
 
-        Dictionary<string, string> dt = new Dictionary<string, string>();
-        dt.Add("Content-Type", "application/json");
+        Dictionary<string, string> headers = new Dictionary<string, string>();
+        headers.Add("Content-Type", "application/json");
       
-        WWW www = new WWW (url, Encoding.UTF8.GetBytes (jsonString.ToCharArray ()), dt);
+        WWW www = new WWW (Url, Encoding.UTF8.GetBytes (jsonString.ToCharArray ()), headers);
         yield return www;
 
     }
