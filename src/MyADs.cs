@@ -86,10 +86,10 @@ public class MyADs : MonoBehaviour {
 	void Start () {
         try
         {
-            b_banner = true;
+            isBannerShown = true;
             // Starts with no pending request, so Update shows nothing until ShowInterstitial
             // clears this flag.
-            b = true;
+            isInterstitialShown = true;
 
             if (InterstitialType == TypeMyADs.Chartboost)
             {
@@ -115,7 +115,7 @@ public class MyADs : MonoBehaviour {
         try
         {
             // A false value means a full-screen ad was requested and has not been shown yet.
-            if (!b)
+            if (!isInterstitialShown)
             {
                 if (InterstitialType == TypeMyADs.Chartboost)
                 {
@@ -124,7 +124,7 @@ public class MyADs : MonoBehaviour {
                         ChartboostSDK.Chartboost.showInterstitial(ChartboostSDK.CBLocation.Default);
                         // Clearing the request here means one ShowInterstitial call shows at most
                         // one ad.
-                        b = true;
+                        isInterstitialShown = true;
                     }
                     else
                     {
@@ -146,7 +146,7 @@ public class MyADs : MonoBehaviour {
     {
         try
         {
-            b_banner = true;
+            isBannerShown = true;
         }
 		catch(Exception e)
 		{
@@ -158,7 +158,7 @@ public class MyADs : MonoBehaviour {
     {
         try
         {
-            b_banner = false;
+            isBannerShown = false;
         }
 		catch(Exception e)
 		{
@@ -166,7 +166,7 @@ public class MyADs : MonoBehaviour {
 		}
     }
 
-	bool b;
+	bool isInterstitialShown;
     public void ShowInterstitial()
     {
         try
@@ -174,7 +174,7 @@ public class MyADs : MonoBehaviour {
             // This only raises the request. The ad appears in a later Update once Chartboost has
             // one cached. With the default type, nothing is requested.
             if (InterstitialType != default(TypeMyADs))
-                b = false;
+                isInterstitialShown = false;
         }
 		catch(Exception e)
 		{
@@ -266,7 +266,7 @@ public class MyADs : MonoBehaviour {
         float h = 0;
         try
         {
-            if (b_banner)
+            if (isBannerShown)
                 h = Settings.Instance().GetSizeH();
         }
         catch(Exception e)
@@ -276,5 +276,5 @@ public class MyADs : MonoBehaviour {
         return h;
     }
 
-    private bool b_banner;
+    private bool isBannerShown;
 }
