@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class PlayButtonSound : MonoBehaviour
 {
-    public static Transform musicTransform;
+    public static Transform soundTransform;
     private static PlayButtonSound playButtonSound;
     public bool isGame;
     public static bool isMenu = true;
@@ -33,26 +33,26 @@ public class PlayButtonSound : MonoBehaviour
     {
         if (isGame && isMenu)
         {
-            if (musicTransform != null)
+            if (soundTransform != null)
             {
-                Destroy(musicTransform.gameObject);
+                Destroy(soundTransform.gameObject);
             }
-            musicTransform = null;
+            soundTransform = null;
 
             isMenu = false;
         }
         else if (!isGame && !isMenu)
         {
-            if (musicTransform != null)
+            if (soundTransform != null)
             {
-                Destroy(musicTransform.gameObject);
+                Destroy(soundTransform.gameObject);
             }
-            musicTransform = null;
+            soundTransform = null;
 
             isMenu = true;
         }
 
-        if (musicTransform != null)
+        if (soundTransform != null)
         {
             Destroy(gameObject);
         }
@@ -61,7 +61,7 @@ public class PlayButtonSound : MonoBehaviour
             // Kept alive across loads and recorded as the single survivor for later Awake calls
             // and for Instance(), which would otherwise return the replaced one until it is gone.
             DontDestroyOnLoad(this);
-            musicTransform = transform;
+            soundTransform = transform;
             playButtonSound = this;
         }
     }
