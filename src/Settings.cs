@@ -115,22 +115,20 @@ public class Settings : MonoBehaviour{
 	}
 
 	public void SetMusic(){
-		string b = "music";
 		int a;
 		// Toggle: any stored value other than 0 becomes 0, so the stored value is always 0 or 1
 		// afterwards.
 		if(PlayerPrefs.GetInt("music") == 0)
 			a = 1; else a = 0;
-		PlayerPrefs.SetInt(b, a);
+		PlayerPrefs.SetInt("music", a);
 		UpdMusic();
 	}
 
 	public void SetSound(){
-		string b = "sound";
 		int a;
 		if(PlayerPrefs.GetInt("sound") == 0)
 			a = 1; else a = 0;
-		PlayerPrefs.SetInt(b, a);
+		PlayerPrefs.SetInt("sound", a);
 		UpdSound();
 	}
 
